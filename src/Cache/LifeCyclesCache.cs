@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using VaultExplorer.Common.Utils;
 
@@ -47,9 +49,28 @@ namespace VaultExplorer.Datalayer.Cache
 
 
             states = lifecyclesList;
-            AllLifecycleStatesByVaultGuid.TryAdd(vaultGuid, states);
+            if (AllLifecycleStatesByVaultGuid.TryAdd(vaultGuid, states))
+            {
+                LifecycleStatesByVaultGuid[vaultGuid] = lifecyclesList.Where(x => x != null)
+                    .GroupBy(x => x.GetGUID(), StringComparer.OrdinalIgnoreCase)
+                    .ToDictionary(x => x.Key, x => x.First(), StringComparer.OrdinalIgnoreCase);
+            }
 
             return states;
+        }
+
+        /// <summary>
+        /// The state with that GUID among the vault's cached states; null when GetAll has not
+        /// cached them or none has that GUID.
+        /// </summary>
+        public static DXP.IULB_LifeCycleState Get(DXP.IEDMS_Vault vault, string lifeCycleStateGuid)
+        {
+            if (lifeCycleStateGuid == null || !LifecycleStatesByVaultGuid.TryGetValue(vault.GetVaultGUID(), out var states))
+            {
+                return null;
+            }
+
+            return states.TryGetValue(lifeCycleStateGuid, value: null);
         }
     }
 }

@@ -100,7 +100,7 @@ namespace VaultExplorer.Datalayer.Entities
         {
             // The GUID is read once and cached, but a null result is not cached and is asked for
             // again next time.
-            get { return revisionGuid ?? (revisionGuid = itemRevision?.GetGUID()); }
+            get { return revisionGuid ?? (revisionGuid = GetRevision()?.GetGUID()); }
         }
         
         private DXP.IULB_Item item;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.Globalization;
 using Altium.Data.Dimensional;
 using Altium.Sdk.DxpAppServer;
@@ -17,6 +18,7 @@ namespace VaultExplorer.Datalayer.Services.ItemsSearch
     /// Builds ItemBase wrappers, with their IULB item and revision, from search-service documents.
     /// It holds per-instance caches of decoded names and descriptors, which are not synchronized.
     /// </summary>
+    [Export(typeof(ISearchServiceModelBuilder))]
     internal class SearchServiceModelBuilder : ISearchServiceModelBuilder
     {
         private readonly DimPreferences dimPreferences;

@@ -1,0 +1,9 @@
+namespace VaultExplorer.Common.Classes
+{
+    /// <summary>
+    /// A search result of the vault explorer.
+    /// </summary>
+    public interface IItemBase
+    {
+    }
+}

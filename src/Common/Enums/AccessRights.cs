@@ -1,0 +1,14 @@
+using System;
+
+namespace VaultExplorer.Common.Enums
+{
+    [Flags]
+    public enum AccessRights
+    {
+        None = 0,
+        Read = 1,
+        Update = 2,
+        Create = 4,
+        Delete = 8
+    }
+}

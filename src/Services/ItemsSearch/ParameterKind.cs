@@ -1,0 +1,9 @@
+namespace VaultExplorer.Datalayer.Services.ItemsSearch
+{
+    public enum ParameterKind
+    {
+        Text,
+        Typed,
+        Dynamic
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the host CAD program's vault API (DXP): the program is not to be had, so this
+// plain replacement lets the data layer run against an in-memory vault.
+
+namespace DXP
+{
+    public interface IEDMS_LifeCycleStatesResult : IEDMS_Result
+    {
+        IEDM_ObjectList GetLifeCycleStates();
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the host CAD program's vault API (DXP): the program is not to be had, so this
+// plain replacement lets the data layer run against an in-memory vault.
+
+namespace DXP
+{
+    public interface IEDM_AsyncRawSearchResult
+    {
+        IEDM_RawSearchResult GetResult();
+
+        /// <summary>
+        /// The key the search was started with.
+        /// </summary>
+        object GetKey();
+    }
+}
