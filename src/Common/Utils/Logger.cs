@@ -1,5 +1,3 @@
-using System.Diagnostics;
-
 namespace VaultExplorer.Common.Utils
 {
     /// <summary>
