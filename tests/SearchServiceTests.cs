@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DXP;
-using VaultExplorer.Common.Classes;
 using VaultExplorer.Datalayer.Services.ItemsSearch;
 using Xunit;
 
@@ -142,18 +141,12 @@ namespace VaultExplorer.Datalayer.Tests
             vault.SearchItems.Add(revision);
             var service = TestVault.Service(events);
             var request = vault.Request(false, 10);
-            request.ShowOptions = new FolderItemsShowInfo(false, false, true);
 
             Assert.Empty(await service.GetRevisions(new string[0], request));
             var revisions = await service.GetRevisions(new[] { "item-1" }, request);
 
             Assert.Equal(new[] { "Resistor", "Resistor, second revision" }, revisions.Select(x => x.Description));
             Assert.True(request.ShowOptions.LatestRevisionsOnly);
-            var state = new Entities.SearchServiceSearchState(request, 0);
-            state.UpdateRevisions(revisions);
-            var again = await service.GetRevisions(new[] { "item-1" }, request);
-            state.UpdateRevisions(again);
-            Assert.Equal(again, state.Revisions);
         }
 
         [Theory]

@@ -23,10 +23,5 @@ namespace Altium.Data.Dimensional
         /// The symbol of the base unit.
         /// </summary>
         public string Symbol { get; }
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 }

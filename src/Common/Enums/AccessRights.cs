@@ -5,7 +5,6 @@ namespace VaultExplorer.Common.Enums
     [Flags]
     public enum AccessRights
     {
-        None = 0,
         Read = 1,
         Update = 2,
         Create = 4,

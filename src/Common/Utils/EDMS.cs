@@ -7,10 +7,10 @@ namespace VaultExplorer.Common.Utils
         /// </summary>
         public static bool HandleVaultResult(DXP.IEDMS_Result result)
         {
-            if (result != null && result.GetSuccess())
+            if (result.GetSuccess())
                 return true;
 
-            Logger.Debug("Vault call failed: " + result?.GetMessage());
+            Logger.Debug("Vault call failed: " + result.GetMessage());
             return false;
         }
     }

@@ -28,10 +28,5 @@ namespace VaultExplorer.Datalayer.Services.ItemsCache
         {
             return Value == null ? 0 : StringComparer.Ordinal.GetHashCode(Value);
         }
-
-        public override string ToString()
-        {
-            return Value;
-        }
     }
 }
