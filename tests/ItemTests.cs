@@ -57,6 +57,9 @@ namespace VaultExplorer.Datalayer.Tests
             Assert.Equal("rev-0", component.RevisionGuid);
             Assert.Equal(new DateTime(2024, 1, 2).ToOADate(), revision.ReleaseDate);
             Assert.Contains(revision.Parameters, x => x.Name == "Resistance" && x.Value == "10000");
+            component.SetItem(vault.SearchItems[1]);
+            Assert.Equal("item-1", component.GetItem().GetGUID());
+            Assert.Equal("rev-1", component.RevisionGuid);
 
             var noRights = (Item)items[1].GetItem();
             Assert.False(noRights.CanRead || noRights.CanUpdate || noRights.CanCreate || noRights.CanDelete);

@@ -167,6 +167,22 @@ namespace VaultExplorer.Datalayer.Tests
         }
 
         [Fact]
+        public async Task ASearchThatThrowsIsReportedFinishedAndLoadsAgain()
+        {
+            var vault = new TestVault(2);
+            vault.Answer = key => throw new System.InvalidOperationException("Server down");
+            var service = TestVault.Service(events);
+            var request = vault.Request(false, 2);
+
+            await service.LoadData(request);
+            Assert.Equal(new[] { "Start", "Error:Server down", "Finish" }, events);
+
+            vault.Answer = null;
+            await service.LoadData(request);
+            Assert.Equal(2, service.GetItems(request).Count());
+        }
+
+        [Fact]
         public async Task ANullRequestIsReported()
         {
             await TestVault.Service(events).LoadData(null);

@@ -27,13 +27,18 @@ namespace VaultExplorer.Datalayer.Entities
         {
             ContractsHelper.RequiresNotNullArgument(searchItem, "searchItem");
             this.searchItem = searchItem;
+            Parameters.Clear();
+            DynamicParameters.Clear();
             GUID = searchItem.GetGUID();
             HRID = searchItem.GetHRID();
             Parameters["HRID"] = SearchParameterInfo.CreateSimple("HRID",
                 new ParameterValue(HRID, Altium.Sdk.DxpAppServer.Contracts.SearchService.DTO.Search.Enums.DtoFieldType.String));
-            // A new search item makes the parameters stale, so the next GetItem or GetRevision
-            // imports again.
+            // A new search item makes the parameters, item and revision stale, so the next GetItem
+            // or GetRevision imports and builds them again.
             initialized = false;
+            item = null;
+            itemRevision = null;
+            revisionGuid = null;
         }
 
         public void Import(IDictionary<string, string> decodedComponentParametersCache = null)

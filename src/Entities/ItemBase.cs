@@ -60,7 +60,7 @@ namespace VaultExplorer.Datalayer.Entities
         {
             get
             {
-                var result = new Dictionary<string, SearchParameterInfo>();
+                var result = new Dictionary<string, SearchParameterInfo>(StringComparer.CurrentCultureIgnoreCase);
                 foreach (var parameter in parameters.Concat(dynamicParameters))
                 {
                     if (!result.ContainsKey(parameter.Key))
@@ -105,7 +105,7 @@ namespace VaultExplorer.Datalayer.Entities
         
         private DXP.IULB_Item item;
         private DXP.IULB_ItemRevision itemRevision;
-        private string revisionGuid;
+        protected string revisionGuid;
 
         /// <summary>
         /// Keys compare case-insensitively under the current culture, so "hrid" and "HRID" are the

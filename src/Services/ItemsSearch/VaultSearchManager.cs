@@ -139,10 +139,20 @@ namespace VaultExplorer.Datalayer.Services.ItemsSearch
             searchContext.LastRequestCancelled = false;
             searchContext.IsRetrievingData = true;
 
-            await searchContext.RebuildSearchCondition();
-            searchContext.UpdateOptions();
+            IEDM_AsyncRawSearchResult rawResult;
+            try
+            {
+                await searchContext.RebuildSearchCondition();
+                searchContext.UpdateOptions();
 
-            var rawResult = await searchContext.DoRawSearch();
+                rawResult = await searchContext.DoRawSearch();
+            }
+            finally
+            {
+                // The lookup's own context may stay cached under the token, so it must not stay
+                // marked as retrieving.
+                searchContext.IsRetrievingData = false;
+            }
 
             if (rawResult == null || rawResult.GetResult() == null)
             {
@@ -353,23 +363,38 @@ namespace VaultExplorer.Datalayer.Services.ItemsSearch
             searchContext.LastRequestCancelled = false;
             searchContext.IsRetrievingData = true;
 
-            // A plain next-page request reuses the existing search condition, so the filter is
-            // rebuilt only when the request changed.
-            if (!newRequest.JustNextPageRequested)
+            IEDM_AsyncRawSearchResult searchResult;
+            try
             {
-                await searchContext.RebuildSearchCondition();
+                // A plain next-page request reuses the existing search condition, so the filter is
+                // rebuilt only when the request changed.
+                if (!newRequest.JustNextPageRequested)
+                {
+                    await searchContext.RebuildSearchCondition();
+                }
+
+                searchContext.UpdateOptions();
+
+                Logger.DebugIf(DeepDiagnosticsOn, "----------------------------------------------");
+                Logger.DebugIf(DeepDiagnosticsOn, "LoadData, State:" + state + ", Action:" + action);
+                Logger.DebugIf(DeepDiagnosticsOn, searchContext.ToString());
+                Logger.DebugIf(DeepDiagnosticsOn,
+                               TimeSpan.FromMilliseconds(Environment.TickCount) +
+                               ": FlexibleBrowseItems.RawSearchVault() launched.");
+
+                searchResult = await searchContext.DoRawSearch();
+            }
+            catch (Exception ex)
+            {
+                Logger.Debug(ex);
+                // A search that fails to start ends like one that fails later: the flag is
+                // cleared, so the next load searches again, and listeners see the load end.
+                searchContext.IsRetrievingData = false;
+                HandleException(newRequest, ex);
+                this.FinishLoading(new SearchActionInfo(newRequest, false, null));
+                return;
             }
 
-            searchContext.UpdateOptions();
-
-            Logger.DebugIf(DeepDiagnosticsOn, "----------------------------------------------");
-            Logger.DebugIf(DeepDiagnosticsOn, "LoadData, State:" + state + ", Action:" + action);
-            Logger.DebugIf(DeepDiagnosticsOn, searchContext.ToString());
-            Logger.DebugIf(DeepDiagnosticsOn,
-                           TimeSpan.FromMilliseconds(Environment.TickCount) +
-                           ": FlexibleBrowseItems.RawSearchVault() launched.");
-
-            var searchResult = await searchContext.DoRawSearch();
             await ProcessSearchResult(searchResult);
         }
 
