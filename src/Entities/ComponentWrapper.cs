@@ -91,15 +91,14 @@ namespace VaultExplorer.Datalayer.Entities
 
         internal static void CopyEDMRecord(DXP.IEDM_Record source, DXP.IEDM_Record target)
         {
-            var s = string.Empty;
             target.SetLastModifiedDate(source.GetLastModifiedDate());
-            target.SetLastModifiedByName(s = source.GetLastModifiedByName());
-            target.SetLastModifiedByGUID(s = source.GetLastModifiedByGUID());
+            target.SetLastModifiedByName(source.GetLastModifiedByName());
+            target.SetLastModifiedByGUID(source.GetLastModifiedByGUID());
             target.SetCreatedDate(source.GetCreatedDate());
-            target.SetCreatedByName(s = source.GetCreatedByName());
-            target.SetCreatedByGUID(s = source.GetCreatedByGUID());
-            target.SetGUID(s = source.GetGUID());
-            target.SetHRID(s = source.GetHRID());
+            target.SetCreatedByName(source.GetCreatedByName());
+            target.SetCreatedByGUID(source.GetCreatedByGUID());
+            target.SetGUID(source.GetGUID());
+            target.SetHRID(source.GetHRID());
         }
 
         /// <summary>
@@ -133,13 +132,12 @@ namespace VaultExplorer.Datalayer.Entities
 
         internal static void FillItem(DXP.IULB_Item revisionItem, ComponentWrapper component, DXP.IEDM_SearchItem searchItem)
         {
-            var s = string.Empty;
             revisionItem.SetDescription(component.Description);
             revisionItem.SetFolderGUID(component.FolderGUID);
-            revisionItem.SetLifeCycleDefinitionGUID(s = component.LifeCycleStateDefinitionGUID);
-            revisionItem.SetContentTypeGUID(s = searchItem.GetParameter("ContentTypeGUID"));
-            revisionItem.SetRevisionNamingSchemeGUID(s = searchItem.GetParameter("RevisionNamingSchemeGUID"));
-            EDMCopyAccessRight(s = searchItem.GetParameter("AccessRights"), revisionItem);
+            revisionItem.SetLifeCycleDefinitionGUID(component.LifeCycleStateDefinitionGUID);
+            revisionItem.SetContentTypeGUID(searchItem.GetParameter("ContentTypeGUID"));
+            revisionItem.SetRevisionNamingSchemeGUID(searchItem.GetParameter("RevisionNamingSchemeGUID"));
+            EDMCopyAccessRight(searchItem.GetParameter("AccessRights"), revisionItem);
             CopyEDMRecord(searchItem, revisionItem);
             revisionItem.SetGUID(component.ItemGUID);
             revisionItem.SetHRID(component.ItemHRID);
@@ -151,24 +149,23 @@ namespace VaultExplorer.Datalayer.Entities
 
         internal static void FillItemRevision(DXP.IULB_ItemRevision revision, ComponentWrapper component, DXP.IEDM_SearchItem searchItem)
         {
-            var s = string.Empty;
-            revision.SetRevisionId(s = searchItem.GetParameter("RevisionId"));
+            revision.SetRevisionId(searchItem.GetParameter("RevisionId"));
             revision.SetFolderGUID(component.FolderGUID);
-            revision.SetAncestorRevisionGUID(s = searchItem.GetParameter("AncestorRevisionGUID"));
+            revision.SetAncestorRevisionGUID(searchItem.GetParameter("AncestorRevisionGUID"));
             revision.SetDescription(component.Description);
-            revision.SetComment(s = searchItem.GetParameter("Comment"));
-            revision.SetLifeCycleStateGUID(s = searchItem.GetParameter("LifeCycleStateGUID"));
+            revision.SetComment(searchItem.GetParameter("Comment"));
+            revision.SetLifeCycleStateGUID(searchItem.GetParameter("LifeCycleStateGUID"));
             revision.SetItemGUID(component.ItemGUID);
             revision.SetItemHRID(component.ItemHRID);
-            revision.SetItemDescription(s = searchItem.GetParameter("ItemDescription"));
-            revision.SetSourceVaultGUID(s = searchItem.GetParameter(Helpers.CParamNameSourceVaultGUID));
-            revision.SetSourceGUID(s = searchItem.GetParameter(Helpers.CParamNameSourceGUID));
+            revision.SetItemDescription(searchItem.GetParameter("ItemDescription"));
+            revision.SetSourceVaultGUID(searchItem.GetParameter(Helpers.CParamNameSourceVaultGUID));
+            revision.SetSourceGUID(searchItem.GetParameter(Helpers.CParamNameSourceGUID));
             // A value that does not parse leaves the release date unset, not zero.
             var releaseDate = DateTimeHelper.ParseDelphiLocalDateTime(searchItem.GetParameter("ReleaseDate"));
             if (releaseDate.HasValue)
                 revision.SetReleaseDate(releaseDate.Value.ToOADate());
-            revision.SetContentTypeGUID(s = searchItem.GetParameter("ContentTypeGUID"));
-            EDMCopyAccessRight(s = searchItem.GetParameter("AccessRights"), revision);
+            revision.SetContentTypeGUID(searchItem.GetParameter("ContentTypeGUID"));
+            EDMCopyAccessRight(searchItem.GetParameter("AccessRights"), revision);
             CopyEDMRecord(searchItem, revision);
 
             // copy parameters
