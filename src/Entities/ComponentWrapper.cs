@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Altium.Sdk.DxpAppServer.Contracts.SearchService.DTO.Search.Enums;
 using VaultExplorer.Common.Classes;
 using VaultExplorer.Common.Enums;
 using VaultExplorer.Common.Managers;
@@ -32,7 +33,7 @@ namespace VaultExplorer.Datalayer.Entities
             GUID = searchItem.GetGUID();
             HRID = searchItem.GetHRID();
             Parameters["HRID"] = SearchParameterInfo.CreateSimple("HRID",
-                new ParameterValue(HRID, Altium.Sdk.DxpAppServer.Contracts.SearchService.DTO.Search.Enums.DtoFieldType.String));
+                new ParameterValue(HRID, DtoFieldType.String));
             // A new search item makes the parameters, item and revision stale, so the next GetItem
             // or GetRevision imports and builds them again.
             initialized = false;
@@ -187,7 +188,7 @@ namespace VaultExplorer.Datalayer.Entities
                 // also set a known property below.
                 if (!IsComponentParam(parameterName))
                     component.Parameters[parameterName] = SearchParameterInfo.CreateSimple(parameterName,
-                        new ParameterValue(parameterValue, Altium.Sdk.DxpAppServer.Contracts.SearchService.DTO.Search.Enums.DtoFieldType.String));
+                        new ParameterValue(parameterValue, DtoFieldType.String));
                 else if (!string.IsNullOrWhiteSpace(parameterValue))
                 {
                     var colonInd = parameterValue.IndexOf(":", StringComparison.OrdinalIgnoreCase);
@@ -228,9 +229,9 @@ namespace VaultExplorer.Datalayer.Entities
         internal static void FillDynamicParameters(ComponentWrapper component, DXP.IEDM_SearchItem searchItem)
         {
             var count = searchItem.GetDynamicParameterCount();
-            for (var typeIndex = 0; typeIndex < count; typeIndex++)
+            for (var dynamicIndex = 0; dynamicIndex < count; dynamicIndex++)
             {
-                var param = SearchParameterInfo.CreateDynamic(searchItem, typeIndex);
+                var param = SearchParameterInfo.CreateDynamic(searchItem, dynamicIndex);
                 if (param.IsTypedValid)
                     component.DynamicParameters[param.Name] = param;
             }
@@ -267,7 +268,7 @@ namespace VaultExplorer.Datalayer.Entities
 
                 list.Add(SearchParameterInfo.CreateSimple(
                     paramNameDecoded,
-                    new ParameterValue(paramValue, Altium.Sdk.DxpAppServer.Contracts.SearchService.DTO.Search.Enums.DtoFieldType.String)));
+                    new ParameterValue(paramValue, DtoFieldType.String)));
             }
 
             return list;
@@ -300,7 +301,6 @@ namespace VaultExplorer.Datalayer.Entities
                     // this wrapper's GUID.
                     if (component.searchItem.GetObjectClass() == DXP.TEDM_ObjectClass.OC_None)
                         component.GUID = parameterValue;
-                    component.ItemGUID = parameterValue;
                     break;
                 case "ItemHRID":
                     component.ItemHRID = parameterValue;
@@ -332,7 +332,7 @@ namespace VaultExplorer.Datalayer.Entities
                     // form only fills a date still unset or default; the result depends on which
                     // parameter comes first.
                     if (!component.ReleaseDate.HasValue || component.ReleaseDate.Value == default(DateTime))
-                        component.ReleaseDate = VaultExplorer.Datalayer.Services.DateTimeHelper.ParseDelphiLocalDateTime(parameterValue);
+                        component.ReleaseDate = DateTimeHelper.ParseDelphiLocalDateTime(parameterValue);
                     break;
                 case "ReleaseDateNum":
                     var releaseDate = TryConvertFromOADateString(parameterValue);
@@ -353,10 +353,10 @@ namespace VaultExplorer.Datalayer.Entities
             // A comma decimal separator is turned into a dot so "45000,5" parses under the
             // invariant culture.
             value = value.Replace(",", ".");
-            double lvalue;
-            if (double.TryParse(value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out lvalue))
-                if (lvalue > 0)
-                    return DateTime.FromOADate(lvalue);
+            double oaDate;
+            if (double.TryParse(value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out oaDate))
+                if (oaDate > 0)
+                    return DateTime.FromOADate(oaDate);
             return null;
         }
 
@@ -369,7 +369,7 @@ namespace VaultExplorer.Datalayer.Entities
                 StateHtmlColor = value.GetTextColor().GetRevisionStateTrueHtmlColor();
                 StateIndex = value.GetIndex();
                 Parameters["State"] = SearchParameterInfo.CreateSimple("State",
-                    new ParameterValue(State, Altium.Sdk.DxpAppServer.Contracts.SearchService.DTO.Search.Enums.DtoFieldType.String));
+                    new ParameterValue(State, DtoFieldType.String));
             }
         }
 
