@@ -74,8 +74,7 @@ namespace VaultExplorer.Datalayer.Services.ItemsSearch
             if (request != null)
                 return cacheService.Get(request.CacheToken);
 
-            IEnumerable<ItemBase> result = new ItemBase[] {};
-            return result;
+            return new ItemBase[0];
         }
 
         public IDictionary<string, string> GetCachedParameterTypes(VaultSearchRequest request)
@@ -553,20 +552,20 @@ namespace VaultExplorer.Datalayer.Services.ItemsSearch
 
         private IEnumerable<ItemBase> CreateItems(IEDM_RawSearchResult lastResult, VaultSearchContext context)
         {
-            var managerAsync = context.NewFolderSearchManager();
+            var folderSearchManager = context.NewFolderSearchManager();
 
             var items = new List<ItemBase>();
             int count = lastResult.GetSearchItemCount();
             for (int i = 0; i < count; i++)
             {
-                var item = lastResult.GetSearchItem(i);
+                var searchItem = lastResult.GetSearchItem(i);
                 // Only hits of the document object class become items, so the returned list can be
                 // shorter than the reported hit count.
-                if (item.GetObjectClass() == DocumentObjectClass)
+                if (searchItem.GetObjectClass() == DocumentObjectClass)
                 {
-                    var searchItem = context.NewComponent(managerAsync);
-                    searchItem.SetItem(item);
-                    items.Add(searchItem);
+                    var component = context.NewComponent(folderSearchManager);
+                    component.SetItem(searchItem);
+                    items.Add(component);
                 }
             }
 
@@ -582,7 +581,7 @@ namespace VaultExplorer.Datalayer.Services.ItemsSearch
             var paramTypesCache = new Dictionary<string, string>(StringComparer.CurrentCultureIgnoreCase);
             // Every item must be a ComponentWrapper or the cast throws; one parameter type
             // dictionary is shared by the whole batch and compares names ignoring case.
-            foreach (ComponentWrapper component in components.Cast<ComponentWrapper>())
+            foreach (var component in components.Cast<ComponentWrapper>())
             {
                 component.Import(paramTypesCache);
             }
