@@ -65,7 +65,7 @@ namespace VaultExplorer.Datalayer.Services.ItemsSearch
             {
                 // Decoded names are memoized per builder instance, so each raw field name is
                 // decoded once across all documents this builder handles.
-                var parameterName = ((IDictionary<string, string>)decodedParameterNames).GetOrAdd(parameter.Name, x => VaultServiceRuleDecoder.DecodeVaultParamName(parameter.Name));
+                var parameterName = decodedParameterNames.GetOrAdd(parameter.Name, x => VaultServiceRuleDecoder.DecodeVaultParamName(parameter.Name));
                 var parameterValue = parameter.Value;
 
                 // Only the first field with a given decoded name is processed. Later duplicates in
@@ -158,7 +158,7 @@ namespace VaultExplorer.Datalayer.Services.ItemsSearch
 
         private ParameterDescriptor GetParameterDescriptor(string paramName)
         {
-            return ((IDictionary<string, ParameterDescriptor>)parameterDescriptorsByName).GetOrAdd(paramName, ParameterDescriptorFactory);
+            return parameterDescriptorsByName.GetOrAdd(paramName, ParameterDescriptorFactory);
         }
 
         /// <summary>
